@@ -132,7 +132,12 @@ namespace TELTATRO.EchoFlareIntegrationKit
 		/// </summary>
 		public static UrlList GetSkins()
 			{
-            return new UrlList();
+            IUrl path = GetPath();
+
+            if (path.IsEmpty)
+                return new UrlList();
+
+            return FileSystem.Shared.CollectFiles(new Url(path.ToFolder(), "Skins"), "*", FileTreeOperation.Recursive, 0);
 			}
 		}
 	}

@@ -1,0 +1,101 @@
+using System.IO;
+using System.Windows.Forms;
+using TELTATRO.AppKit.WebBrowser;
+using TELTATRO.CoreKit;
+using Xunit;
+
+namespace TELTATRO.EchoFlareIntegrationKit.Tests
+{
+public class DialogTests
+    {
+    [Fact]
+    public void PurchaseDialogShowsTheNoLicencePage()
+        {
+        TestEcho.Install(false);
+        string page = null;
+
+        TestEcho.Drive<PurchaseEchoDialog>(() => EchoClient.TestIfEchoInstalled(new Form()) ? DialogResult.Yes : DialogResult.No, d =>
+            {
+            page = TestEcho.Find<WebBrowserPanel>(d, "mBrowserPanel").Text;
+            TestEcho.Find<Button>(d, "mOK").PerformClick();
+            });
+
+        Assert.Contains("TorbeTra Echo is not licensed", page);
+        }
+
+    [Fact]
+    public void RecordAudioMakesAUniqueNameAndRecordsOnOK()
+        {
+        TestEcho.Install(true);
+        string project = TestEcho.NewFolder();
+        File.WriteAllText(Path.Combine(project, "Audio.ecsnd"), "");
+        string name = null;
+
+        using (var dialog = new QuickRecordDialog { RootFolder = new Url(project) })
+            {
+            DialogResult result = TestEcho.Drive<QuickRecordDialog>(() => dialog.Run(null), d =>
+                {
+                name = d.FileName;
+                TestEcho.Find<Button>(d, "mOK").PerformClick();
+                });
+
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal("Audio1", name);
+            Assert.Equal(Path.Combine(project, "Audio1.ecsnd"), dialog.GeneratedUrl.ToFileSystemPath());
+            Assert.True(dialog.GeneratedUrl.DoesFileExist());
+            }
+        }
+
+    [Fact]
+    public void EchoAudioLinkListsTheProjectsClipsAndFillsTheBag()
+        {
+        string project = TestEcho.NewFolder();
+        TestEcho.Clip(Path.Combine(project, "b.ecsnd"));
+        TestEcho.Clip(Path.Combine(project, "Sounds", "a.ecsnd"));
+        int rows = 0;
+
+        using (var dialog = new LinkToEchoDialog { RootFolder = new Url(project), ApiBag = new PropertyBag() })
+            {
+            DialogResult result = TestEcho.Drive<LinkToEchoDialog>(() => dialog.Run(null), d =>
+                {
+                rows = TestEcho.Find<DataGridView>(d, "mTable").Rows.Count;
+                TestEcho.Find<TextBox>(d, "mText").Text = "Listen";
+                TestEcho.Find<TextBox>(d, "mTooltip").Text = "Play the clip";
+                TestEcho.Find<Button>(d, "mOK").PerformClick();
+                });
+
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal(2, rows);
+            Assert.Equal(Path.Combine(project, "b.ecsnd"), dialog.GetSelectedUrl().ToFileSystemPath());
+            Assert.Equal("Listen", dialog.ApiBag["Text"]);
+            Assert.Equal("Play the clip", dialog.ApiBag["Tooltip"]);
+            }
+        }
+
+    [Fact]
+    public void QuickPickListsRecentClipsNewestFirst()
+        {
+        string folder = TestEcho.NewFolder();
+        TestEcho.Clip(Path.Combine(folder, "old.ecsnd"));
+        TestEcho.Clip(Path.Combine(folder, "new.ecsnd"));
+        TestEcho.Run("\"" + Path.Combine(folder, "gone.ecsnd") + "\"");
+        string first = null, second = null;
+
+        using (var dialog = new QuickPickEchoDialog())
+            {
+            DialogResult result = TestEcho.Drive<QuickPickEchoDialog>(() => dialog.Run(null), d =>
+                {
+                DataGridView table = TestEcho.Find<DataGridView>(d, "mTable");
+                first  = (string) table.Rows[0].Cells[0].Value;
+                second = (string) table.Rows[1].Cells[0].Value;
+                TestEcho.Find<Button>(d, "mOK").PerformClick();
+                });
+
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal("new.ecsnd", first);
+            Assert.Equal("old.ecsnd", second);
+            Assert.Equal(Path.Combine(folder, "new.ecsnd"), dialog.GetSelectedUrl().ToFileSystemPath());
+            }
+        }
+    }
+}

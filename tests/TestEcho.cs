@@ -1,0 +1,114 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TELTATRO.EchoFlareIntegrationKit.Tests
+{
+static class TestEcho
+    {
+    const string EchoKey = "Software\\TorbeTra Software\\Echo";
+
+    public static void Install(bool inTrial)
+        {
+        Run("-register");
+
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(EchoKey + "\\License"))
+            {
+            if (inTrial)
+                key.SetValue("InTrial", 1);
+            else
+                key.DeleteValue("InTrial", false);
+            }
+        }
+
+    public static void Uninstall()
+        {
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(EchoKey))
+            key.DeleteValue("ApplicationPath", false);
+        }
+
+    public static void Run(string arguments)
+        {
+        string echo = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "Echo", "Echo.exe");
+
+        using (Process p = Process.Start(new ProcessStartInfo(echo, arguments) { UseShellExecute = false }))
+            p.WaitForExit();
+        }
+
+    public static string[] RecentFiles()
+        {
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(EchoKey + "\\EchoEditor\\RecentFiles"))
+            return key.GetValueNames().OrderBy(n => int.Parse(n)).Select(n => (string) key.GetValue(n)).ToArray();
+        }
+
+    public static string NewFolder()
+        {
+        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        Directory.CreateDirectory(folder);
+        return folder;
+        }
+
+    public static void Clip(string file)
+        {
+        Run("-record \"" + file + "\"");
+        }
+
+    public static DialogResult Drive<T>(Func<DialogResult> run, Action<T> drive)
+        where T : Form
+        {
+        Exception error = null;
+        int ticks = 0;
+
+        using (var timer = new Timer { Interval = 100 })
+            {
+            timer.Tick += (s, e) =>
+                {
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(d => d.Visible);
+
+                if (++ticks > 150)
+                    {
+                    error = new TimeoutException(typeof(T).Name + " did not close");
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToArray())
+                        f.Close();
+                    }
+                else if (dialog != null && drive != null)
+                    {
+                    Action<T> once = drive;
+                    drive = null;
+
+                    try
+                        {
+                        once(dialog);
+                        }
+                    catch (Exception x)
+                        {
+                        error = x;
+                        dialog.Close();
+                        }
+                    }
+                };
+            timer.Start();
+
+            DialogResult result = run();
+
+            if (error != null)
+                throw error;
+
+            return result;
+            }
+        }
+
+    public static T Find<T>(Form form, string name)
+        where T : Control
+        {
+        return (T) form.Controls.Find(name, true).Single();
+        }
+    }
+}
