@@ -47,6 +47,33 @@ public class DialogTests
         }
 
     [Fact]
+    public void RecordAudioRefusesANameWhoseFileExists()
+        {
+        string taken = Path.Combine(TestEcho.NewFolder(), "Taken.ecsnd");
+        File.WriteAllText(taken, "");
+
+        bool stayedOpen = false;
+
+        using (var dialog = new QuickRecordDialog { RootFolder = new Url(Path.GetDirectoryName(taken)) })
+            {
+            DialogResult result = TestEcho.Drive<QuickRecordDialog>(() => dialog.Run(null), d =>
+                {
+                d.FileName = "Taken";
+                TestEcho.Find<Button>(d, "mOK").PerformClick();
+                d.BeginInvoke((MethodInvoker) (() =>
+                    {
+                    stayedOpen = d.Visible;
+                    TestEcho.Find<Button>(d, "mCancel").PerformClick();
+                    }));
+                });
+
+            Assert.True(stayedOpen);
+            Assert.Equal(DialogResult.Cancel, result);
+            Assert.Equal(0, new FileInfo(taken).Length);
+            }
+        }
+
+    [Fact]
     public void EchoAudioLinkListsTheProjectsClipsAndFillsTheBag()
         {
         string project = TestEcho.NewFolder();

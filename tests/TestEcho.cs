@@ -66,35 +66,37 @@ static class TestEcho
         Exception error = null;
         int ticks = 0;
 
-        using (var timer = new Timer { Interval = 100 })
+        using (var driver = new Timer { Interval = 100 })
+        using (var answerer = new Timer { Interval = 100 })
             {
-            timer.Tick += (s, e) =>
+            driver.Tick += (s, e) =>
                 {
                 T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(d => d.Visible);
 
-                if (++ticks > 150)
-                    {
-                    error = new TimeoutException(typeof(T).Name + " did not close");
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToArray())
-                        f.Close();
-                    }
-                else if (dialog != null && drive != null)
-                    {
-                    Action<T> once = drive;
-                    drive = null;
+                if (dialog == null)
+                    return;
 
-                    try
-                        {
-                        once(dialog);
-                        }
-                    catch (Exception x)
-                        {
-                        error = x;
-                        dialog.Close();
-                        }
+                driver.Stop();
+                try
+                    {
+                    drive(dialog);
+                    }
+                catch (Exception x)
+                    {
+                    error = x;
+                    dialog.Close();
                     }
                 };
-            timer.Start();
+            answerer.Tick += (s, e) =>
+                {
+                if (++ticks > 150)
+                    error = new TimeoutException(typeof(T).Name + " did not close");
+
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && (ticks > 150 || !(f is T))).Reverse().ToArray())
+                    f.Close();
+                };
+            driver.Start();
+            answerer.Start();
 
             DialogResult result = run();
 

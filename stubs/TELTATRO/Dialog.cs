@@ -292,7 +292,7 @@ public class Dialog
             foreach (ComboBox c in SavedControls())
                 {
                 if (HasControlProperty(c, "saveitems", true))
-                    key.SetValue(c.Name + ".items", c.Items.Cast<object>().Select(i => i.ToString()).Union(new[] { c.Text }).ToArray());
+                    key.SetValue(c.Name + ".items", c.Items.Cast<object>().Select(i => i.ToString()).Union(new[] { c.Text }).Where(t => t.Length > 0).ToArray());
 
                 if (HasControlProperty(c, "savevalue", true))
                     key.SetValue(c.Name, c.Text);
