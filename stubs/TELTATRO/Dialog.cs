@@ -69,16 +69,14 @@ public class Dialog
         {
         foreach (Control c in controls)
             {
-            Control control = c;
-
             if (c is ButtonBase)
-                c.Click += (s, e) => OnControlClicked(control);
+                c.Click += (s, e) => OnControlClicked(c);
             else if (c is ComboBox)
-                ((ComboBox) c).SelectedIndexChanged += (s, e) => OnSelectedIndexChanged(control);
+                ((ComboBox) c).SelectedIndexChanged += (s, e) => OnSelectedIndexChanged(c);
             else if (c is DataGridView)
-                ((DataGridView) c).SelectionChanged += (s, e) => OnSelectedIndexChanged(control);
+                ((DataGridView) c).SelectionChanged += (s, e) => OnSelectedIndexChanged(c);
 
-            c.TextChanged += (s, e) => OnUpdateUI(control);
+            c.TextChanged += (s, e) => OnUpdateUI(c);
             Connect(c.Controls);
             }
         }
