@@ -69,9 +69,10 @@ public class Registry
     public string[] GetStringList()
         {
         var list = new List<string>();
+        string value;
 
-        for (int i = 1; GetValue(i.ToString()) != null; ++i)
-            list.Add(GetValue(i.ToString()));
+        while ((value = GetValue((list.Count + 1).ToString())) != null)
+            list.Add(value);
 
         return list.ToArray();
         }
