@@ -124,6 +124,7 @@ public class EchoCompilerClient
 			p.Start();
 
             StreamReader output = p.StandardOutput;
+            var errorText = p.StandardError.ReadToEndAsync();
 
             while (true)
                 {
@@ -181,7 +182,7 @@ public class EchoCompilerClient
 					}
                 }
 
-            StreamReader error = p.StandardError;
+            TextReader error = new StringReader(errorText.Result);
 
             while (true)
                 {

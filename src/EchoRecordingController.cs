@@ -70,6 +70,8 @@ public class EchoRecordingController
 			{
 			p.StartInfo = si;
 			p.Start();
+			p.BeginOutputReadLine();
+			p.BeginErrorReadLine();
 
 			do
 				{

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using TELTATRO.CoreKit;
 using Xunit;
 
@@ -67,6 +68,18 @@ public class ClientTests
         Assert.False(Compile(clip, TestEcho.NewFolder()));
         Assert.Equal(10082, mWarnings.Single().ErrorID);
         Assert.Contains("Broken.ecsnd", mWarnings.Single().Message);
+        }
+
+    [Fact]
+    public async Task CompileReadsAVerboseCompilersErrorStream()
+        {
+        TestEcho.InstallVerbose();
+        string clip = Path.Combine(TestEcho.NewFolder(), "Hello.ecsnd");
+        File.WriteAllText(clip, "");
+        var compile = Task.Run(() => Compile(clip, TestEcho.NewFolder()));
+
+        Assert.Same(compile, await Task.WhenAny(compile, Task.Delay(30000)));
+        Assert.True(await compile);
         }
 
     [Fact]

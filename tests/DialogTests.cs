@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using TELTATRO.AppKit.WebBrowser;
 using TELTATRO.CoreKit;
@@ -71,6 +72,17 @@ public class DialogTests
             Assert.Equal(DialogResult.Cancel, result);
             Assert.Equal(0, new FileInfo(taken).Length);
             }
+        }
+
+    [Fact]
+    public async Task RecordingReadsAVerboseRecordersOutput()
+        {
+        TestEcho.InstallVerbose();
+        var controller = new EchoRecordingController(null) { File = new Url(Path.Combine(TestEcho.NewFolder(), "Loud.ecsnd")) };
+        var record = Task.Run(() => controller.Record());
+
+        Assert.Same(record, await Task.WhenAny(record, Task.Delay(30000)));
+        Assert.True(await record);
         }
 
     [Fact]

@@ -27,6 +27,21 @@ static class TestEcho
             }
         }
 
+    public static void InstallVerbose()
+        {
+        Install(true);
+        string folder = NewFolder();
+
+        foreach (string exe in new[] { "Echo.exe", "Console.EchoCompiler.exe" })
+            {
+            File.WriteAllText(Path.Combine(folder, exe), "#!/bin/sh\nseq 30000 >&2\n[ \"$1\" = -record ] && : > \"$2\"\n");
+            Process.Start("chmod", "+x \"" + Path.Combine(folder, exe) + "\"").WaitForExit();
+            }
+
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(EchoKey))
+            key.SetValue("ApplicationPath", Path.Combine(folder, "Echo.exe"));
+        }
+
     public static void Uninstall()
         {
         using (RegistryKey key = Registry.CurrentUser.CreateSubKey(EchoKey))
