@@ -17,11 +17,11 @@ namespace TELTATRO.EchoFlareIntegrationKit
 			if (!TestIfEchoInstalled(refw))
                 return false;
 
-            var aua = new UserAssistent(refw);
+            var ua = new UserAssistent(refw);
 			IUrl path = GetPath();
 
             // Will show an error to the user if any problems occur
-			return aua.TryOpenRemoteFile(
+			return ua.TryOpenRemoteFile(
 					"b3-is-torbetra-echo",
 					path,
 		            url);
@@ -32,9 +32,9 @@ namespace TELTATRO.EchoFlareIntegrationKit
 			if (!TestIfEchoInstalled(refw))
 			    return;
 
-            var aua = new UserAssistent(refw);
+            var ua = new UserAssistent(refw);
 			IUrl path = GetPath();
-			bool result = aua.TryOpenRemoteFile(
+			ua.TryOpenRemoteFile(
 						"b3-is-torbetra-echo",
 						path,
                         new Url());  // empty URL
