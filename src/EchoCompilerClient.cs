@@ -33,32 +33,32 @@ public class EchoCompilerClient
         if (string.IsNullOrEmpty(type))
             type = "flash";
 
-		string systemGenerated = Strings.Get(35, "Echo Compiler");
+		string subsystem = Strings.Get(35, "Echo Compiler");
 
 		if (!EchoClient.TestIfEchoInstalled(null))
 			{
-            LogEntry message2 = new LogEntry();
+            LogEntry warning = new LogEntry();
 
-            message2.ErrorID    = 10033;
-            message2.Message    = Strings.Get(34, "Echo is either not installed or the trial period has expired. Echo projects will not be generated without a registered copy of Echo on the system.");
-            message2.Subsystem  = systemGenerated;
+            warning.ErrorID    = 10033;
+            warning.Message    = Strings.Get(34, "Echo is either not installed or the trial period has expired. Echo projects will not be generated without a registered copy of Echo on the system.");
+            warning.Subsystem  = subsystem;
 
-            LogWarning(message2);
+            LogWarning(warning);
 
             return false;
             }
 
         if (type == "flash" && !GlobalVariables.IsJavaRuntimeAvailable(new Version("1.5")))
             {
-            LogEntry message2 = new LogEntry();
+            LogEntry warning = new LogEntry();
 
-            message2.ErrorID    = 10081;
-            message2.Message    = Strings.Get(21, "Compiling Echo sound object: The latest 32-bit Java Runtime Environment is required to generate Flash. You can get the latest JRE from www.java.com or from TorbeTra's redistributables page.");
-            message2.Subsystem  = systemGenerated;
-            message2.Target     = "Flash";
-            message2.File       = file.ToFileSystemPath();
+            warning.ErrorID    = 10081;
+            warning.Message    = Strings.Get(21, "Compiling Echo sound object: The latest 32-bit Java Runtime Environment is required to generate Flash. You can get the latest JRE from www.java.com or from TorbeTra's redistributables page.");
+            warning.Subsystem  = subsystem;
+            warning.Target     = "Flash";
+            warning.File       = file.ToFileSystemPath();
 
-            LogWarning(message2);
+            LogWarning(warning);
 
             return false;
             }
@@ -166,14 +166,14 @@ public class EchoCompilerClient
 							s	= s.Substring(1).Trim();
 							}
 
-						LogEntry message2 = new LogEntry();
+						LogEntry warning = new LogEntry();
 
-						message2.ErrorID    = 10082;
-						message2.Message    = Strings.Get(12, "Compiling Echo sound object") + ": " + s;
-						message2.Subsystem  = systemGenerated;
-						message2.File       = file.ToFileSystemPath();
+						warning.ErrorID    = 10082;
+						warning.Message    = Strings.Get(12, "Compiling Echo sound object") + ": " + s;
+						warning.Subsystem  = subsystem;
+						warning.File       = file.ToFileSystemPath();
 
-						LogWarning(message2);
+						LogWarning(warning);
 
                         return false;
 						}
