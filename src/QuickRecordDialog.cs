@@ -157,7 +157,7 @@ public class QuickRecordDialog
         {
         base.OnDialogInit(e);
 
-        if (mFolder.Text == "" && (object) mDefaultFolder != null)
+        if (mFolder.Text == "" && mDefaultFolder != null)
             mFolder.Text = mDefaultFolder.ToFileSystemPath();
 
         if (mName.Text == "")
@@ -168,10 +168,10 @@ public class QuickRecordDialog
         {
         base.OnDialogVisible(e);
 
-        if ((object) mRootFolder != null)
+        if (mRootFolder != null)
             {
-			UrlList files = new UrlList();
-            FileSystem.Shared.CollectFolders(mRootFolder, files, "*", FileTreeOperation.Recursive);
+			UrlList folders = new UrlList();
+            FileSystem.Shared.CollectFolders(mRootFolder, folders, "*", FileTreeOperation.Recursive);
 
 			mFolder.Items.Clear();
 
@@ -179,20 +179,20 @@ public class QuickRecordDialog
                 &&
                 !mDefaultFolder.DoesDirectoryExist()
                 &&
-                files.IndexOf(mDefaultFolder) == -1)
+                folders.IndexOf(mDefaultFolder) == -1)
                 {
-                files.Add(mDefaultFolder.ToUrl());
+                folders.Add(mDefaultFolder.ToUrl());
                 }
 
-            files.Sort();
+            folders.Sort();
 
-            foreach (IUrl f in files)
+            foreach (IUrl f in folders)
                 {
                 IUrl relativePath = f.ToRelative(mRootFolder);
                 AddList(mFolder, f, relativePath.ToString());
                 }
 
-            if ((object) mDefaultFolder != null &&
+            if (mDefaultFolder != null &&
                     mRootFolder.IsPrefixOf(mDefaultFolder))
                 {
                 Url relUrl = mDefaultFolder.ToRelative(mRootFolder);
@@ -203,9 +203,7 @@ public class QuickRecordDialog
                 mFolder.Text = "";
             }
 
-        string extension    = "ecsnd";
-
-        GenerateAndSetUniqueFile(mName, mFolder, mRootFolder, mDefaultFolder, extension);
+        GenerateAndSetUniqueFile(mName, mFolder, mRootFolder, mDefaultFolder, "ecsnd");
 
         mName.Select();
 		}
