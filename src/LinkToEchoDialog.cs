@@ -75,7 +75,7 @@ namespace TELTATRO.EchoFlareIntegrationKit
 			// Record new audio clip
 			if ( c == mNew )
 			{
-				using ( TELTATRO.EchoFlareIntegrationKit.QuickRecordDialog dlg = new TELTATRO.EchoFlareIntegrationKit.QuickRecordDialog() )
+				using ( QuickRecordDialog dlg = new QuickRecordDialog() )
 				{
 					dlg.RootFolder		= mRootFolder;
 					dlg.DefaultFolder	= mDefaultFolder;
@@ -138,12 +138,12 @@ namespace TELTATRO.EchoFlareIntegrationKit
 			mTable.CellDoubleClick				+= AcceptOnDoubleClick;
 
 			// Add columns
-			DataGridViewTextBoxColumn colFolder	= new DataGridViewTextBoxColumn();
-			colFolder.Name						= "File";
-			colFolder.HeaderText				= Strings.Get(1,"File");
-			colFolder.ReadOnly					= true;
-			colFolder.AutoSizeMode				= DataGridViewAutoSizeColumnMode.AllCells;
-			mTable.Columns.Add(colFolder);
+			DataGridViewTextBoxColumn colFile	= new DataGridViewTextBoxColumn();
+			colFile.Name						= "File";
+			colFile.HeaderText					= Strings.Get(1,"File");
+			colFile.ReadOnly					= true;
+			colFile.AutoSizeMode				= DataGridViewAutoSizeColumnMode.AllCells;
+			mTable.Columns.Add(colFile);
 
 			DataGridViewTextBoxColumn colPath	= new DataGridViewTextBoxColumn();
 			colPath.Name						= "Path";

@@ -67,12 +67,12 @@ namespace TELTATRO.EchoFlareIntegrationKit
 			mTable.CellDoubleClick				+= AcceptOnDoubleClick;
 
 			// Add columns
-			DataGridViewTextBoxColumn colFolder	= new DataGridViewTextBoxColumn();
-			colFolder.Name						= "File";
-			colFolder.HeaderText				= Strings.Get(1,"File");
-			colFolder.ReadOnly					= true;
-			colFolder.AutoSizeMode				= DataGridViewAutoSizeColumnMode.AllCells;
-			mTable.Columns.Add(colFolder);
+			DataGridViewTextBoxColumn colFile	= new DataGridViewTextBoxColumn();
+			colFile.Name						= "File";
+			colFile.HeaderText					= Strings.Get(1,"File");
+			colFile.ReadOnly					= true;
+			colFile.AutoSizeMode				= DataGridViewAutoSizeColumnMode.AllCells;
+			mTable.Columns.Add(colFile);
 
 			DataGridViewTextBoxColumn colPath	= new DataGridViewTextBoxColumn();
 			colPath.Name						= "Path";
