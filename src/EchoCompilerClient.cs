@@ -16,9 +16,9 @@ public class EchoCompilerClient
     {
     #region Static members
 
-    public static bool HandlesLink(IUrl movieLink)
+    public static bool HandlesLink(IUrl link)
         {
-        return HandlesLink(movieLink.Extension);
+        return HandlesLink(link.Extension);
         }
 
     public static bool HandlesLink(string extension)
